@@ -114,7 +114,7 @@ public class Core : MonoBehaviour
             retVal = points[id];
         }
 
-        points.RemoveAt(id);
+        points.Remove(retVal);
         return retVal;
     }
 

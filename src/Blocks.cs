@@ -1,0 +1,5 @@
+public enum Blocks
+{
+    empty,
+    wall
+}

@@ -1,0 +1,5 @@
+public class Cell
+{
+    public int Type;
+    public Cell Down;
+}

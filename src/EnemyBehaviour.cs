@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EnemyBehaviour : MonoBehaviour
+{
+    public EnemyInfo info = new EnemyInfo();
+}

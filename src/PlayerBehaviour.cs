@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PlayerBehaviour : MonoBehaviour
+{
+    public PlayerInfo info = new PlayerInfo();
+}
