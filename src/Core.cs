@@ -56,7 +56,7 @@ public class Core : MonoBehaviour
         List<Vector2> points = GetAvaliblePoints();
 
         // Needs at least one floor point, or indexing below throws.
-        int idstart = Random.Range(0, points.Count - 1);
+        int idstart = Random.Range(0, points.Count);
         Vector2 realStart = points[idstart];
         points.RemoveAt(idstart);
 
@@ -104,13 +104,13 @@ public class Core : MonoBehaviour
         int id;
         if (newpoints.Count > 0)
         {
-            id = Random.Range(0, newpoints.Count - 1);
+            id = Random.Range(0, newpoints.Count);
             retVal = newpoints[id];
         }
         else
         {
             print("not found");
-            id = Random.Range(0, points.Count - 1);
+            id = Random.Range(0, points.Count);
             retVal = points[id];
         }
 

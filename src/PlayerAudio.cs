@@ -37,11 +37,11 @@ public class PlayerAudio : MonoBehaviour
 
     void OnStateChanged(PlayerState last, PlayerState next)
     {
+        // Every state change ends the slide loop, with sound on or off; only Sliding starts it again.
+        slide.Stop();
         if (!GameManager.GetSound())
             return;
 
-        // Every state change ends the slide loop; only Sliding starts it again.
-        slide.Stop();
         switch (next)
         {
             case PlayerState.Standing:

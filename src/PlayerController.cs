@@ -31,6 +31,7 @@ public class PlayerController : PlayerBehaviour
     public float dump = 0.92f;
 
     public int lastInput = 0;
+    private IEnumerator downDelay;
 
     void Start()
     {
@@ -230,10 +231,14 @@ public class PlayerController : PlayerBehaviour
         {
             // After leaving the ground, down stays true for 0.1 s, so a jump just past an edge
             // still counts as a ground jump.
-            StartCoroutine(DownDelay(0.1f));
+            downDelay = DownDelay(0.1f);
+            StartCoroutine(downDelay);
         }
         else
         {
+            // Landing within the delay cancels it, so down stays true.
+            if (downDelay != null)
+                StopCoroutine(downDelay);
             info.down = true;
         }
 

@@ -61,7 +61,7 @@ public class LevelTests
     [Fact]
     public void DoorNeverTakesTheKeyCellOnATightMap()
     {
-        for (int seed = 1; seed <= 10; seed++)
+        for (int seed = 1; seed <= 20; seed++)
         {
             AssertThreeFloorCells(Generated(seed, 7, 7));
         }

@@ -82,6 +82,14 @@ public class PlayerTests
         Assert.Equal(1, hero.info.direction);
         Jump();
         Assert.Equal(PlayerState.SecondJumping, hero.info.state);
+
+        // Landing again within the delay keeps the ground.
+        hero.OnDown(true);
+        hero.OnDown(false);
+        hero.OnDown(true);
+        Engine.Step(10);
+        Jump();
+        Assert.Equal(PlayerState.Jumping, hero.info.state);
     }
 
     [Fact]
