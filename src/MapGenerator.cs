@@ -18,8 +18,7 @@ public class MapGenerator : MonoBehaviour
 
     public Tilemap tilemap;
     public uint wallTile = 1;
-    // The tilemap's empty tile.
-    public uint emptyTile = uint.MaxValue;
+    public uint emptyTile = Tilemap.Empty;
     public Transform background;
 
     private Cell[,] map;
