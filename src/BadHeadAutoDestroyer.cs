@@ -21,8 +21,6 @@ public class BadHeadAutoDestroyer : MonoBehaviour {
 	
     void Start()
     {
-        GameObject player = GameObject.FindGameObjectWithTag("Player");
-
         // Measures free space to the right of a point one unit right; with no ground hit the
         // distance is 0, so the head is disabled.
         RaycastHit2D hit = Physics2D.Raycast(transform.position + new Vector3(1, 0, 0), Vector2.right, Mathf.Infinity, groundMask);
