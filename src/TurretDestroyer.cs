@@ -8,10 +8,10 @@ public class TurretDestroyer: MonoBehaviour
     void Start()
     {
         GameObject player = GameObject.FindGameObjectWithTag("Player");
-        RaycastHit2D info = Physics2D.Raycast(transform.position, player.transform.position - transform.position, Vector2.Distance(player.transform.position, transform.position), mask);
+        RaycastHit2D hit = Physics2D.Raycast(transform.position, player.transform.position - transform.position, Vector2.Distance(player.transform.position, transform.position), mask);
         // If the player is already in view, the whole turret is hidden; otherwise only this script
         // stops.
-        if (info.transform.tag == "Player")
+        if (hit.transform.tag == "Player")
         {
             gameObject.SetActive(false);
         }
