@@ -70,15 +70,15 @@ public class Core : MonoBehaviour
         // Spacing is in cell units, e.g. xt = 7, yt = 6 gives more than 4.33 cells.
         Vector2 keyPoint = PointAtDistance(realStart, (xt + yt) / 3f, ref points);
 
-        Vector2 key = new Vector2(keyPoint.x * generantor.CellSizeX + generantor.CellSizeX / 2f, keyPoint.y * generantor.CellSizeY + 0.75f);
-        this.key.position = key;
-        patternGenerator.reservedPoints.Add(key);
+        Vector2 keyPosition = new Vector2(keyPoint.x * generantor.CellSizeX + generantor.CellSizeX / 2f, keyPoint.y * generantor.CellSizeY + 0.75f);
+        key.position = keyPosition;
+        patternGenerator.reservedPoints.Add(keyPosition);
 
         Vector2 doorPoint = PointAtDistance(keyPoint, (xt + yt) / 3f, ref points);
 
-        Vector2 point = new Vector2(doorPoint.x * generantor.CellSizeX + generantor.CellSizeX / 2f, doorPoint.y * generantor.CellSizeY);
-        door.position = point;
-        patternGenerator.reservedPoints.Add(point);
+        Vector2 doorPosition = new Vector2(doorPoint.x * generantor.CellSizeX + generantor.CellSizeX / 2f, doorPoint.y * generantor.CellSizeY);
+        door.position = doorPosition;
+        patternGenerator.reservedPoints.Add(doorPosition);
 
         patternGenerator.Do();
         generantor.UpdateBackground();
