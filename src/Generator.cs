@@ -38,14 +38,14 @@ public class Generator : MonoBehaviour
         float propability = patternInfo.propability;
         // Tile arrays store the top row first, so the anchor (bottom-left) tile sits at x*(y-1),
         // e.g. 6 for a 3x3 pattern.
-        TileData patternBrushId = new TileData(pattern.tileIdsBefore[pattern.x * (pattern.y - 1)]);
+        TileData patternTileData = new TileData(pattern.tileIdsBefore[pattern.x * (pattern.y - 1)]);
         for (int i = 0; i < map.GridHeight; i++)
         {
             for (int j = 0; j < map.GridWidth; j++)
             {
                 TileData tileData = new TileData(map.GetTileData(j, i));
                 // Anchor-cell prefilter using CheckPattern's matching rules.
-                if ((tileData.tileId == resumeId) || ((tileData.brushId != 0)&&(patternBrushId.brushId != 0)&&((tileData.tileId == patternBrushId.tileId) || (tileData.brushId == patternBrushId.brushId))) || (tileData.brushId == 0) && (patternBrushId.brushId == 0) && (tileData.tileId == patternBrushId.tileId))
+                if ((tileData.tileId == resumeId) || ((tileData.brushId != 0)&&(patternTileData.brushId != 0)&&((tileData.tileId == patternTileData.tileId) || (tileData.brushId == patternTileData.brushId))) || (tileData.brushId == 0) && (patternTileData.brushId == 0) && (tileData.tileId == patternTileData.tileId))
                     if (CheckDistance(new Vector2(j, i), pattern.reservedRadius, reservedPoints.ToArray()))
                         if (CheckDistance(new Vector2(j, i), pattern.radius, patternPositions.ToArray()))
                             if (CheckPattern(j, i, map, pattern) && Random.value < propability)
